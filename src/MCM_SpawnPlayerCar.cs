@@ -678,11 +678,11 @@ public class MCM_SpawnPlayerCar : MonoBehaviourPunCallbacks
                     {
                         //Each client in the room can destory this last car only...
                         //...but there are 2 cars with same OwnerActorNr(some bug causes this duplication)
-                        //So, only 1 car will be destroyed!!
-                        if (pV.OwnerActorNr == ids && pV.IsMine)
+                        //So, every copy but our PlayerCar will be destroyed!!
+                        if (pV.OwnerActorNr == ids && pV.IsMine && pV.gameObject != PlayerCar)
                         {
                             // Every client runs this check, but only the owner's client passes
-                            // IsMine, so each owner removes its own duplicates.
+                            // IsMine, so each owner removes its own duplicates and keeps its PlayerCar.
                             // PhotonNetwork.Destroy then removes them on all clients.
                             PhotonNetwork.Destroy(pV);
                         }
