@@ -77,7 +77,7 @@ public static class Program
             .Where(go => go.GetComponent<RCC_CarControllerV3>() != null)
             .Select(go => go.name + ":" + go.GetComponent<PhotonView>().OwnerActorNr));
         return $"scene={SceneManager.GetActiveScene().name} {carState} canReset={MCM_SpawnPlayerCar.CanResetCar} " +
-            $"behavior={RCC_Settings.Instance.behaviorType} pref={PlayerPrefs.GetInt(GamePrefs.CarBehaviorTypePref, -1)} " +
+            $"dropdown={scene.BehaviorType.value} behavior={RCC_Settings.Instance.behaviorType} pref={PlayerPrefs.GetInt(GamePrefs.CarBehaviorTypePref, -1)} " +
             $"joinEx={NetworkMenu.JoinRoomException} camera={Name(scene.Camera.PlayerCar)} dashboard={Name(scene.Dashboard.rcc_CarControllerV3)} " +
             $"customizer={Name(scene.Customizer.rcc_CarControllerV3)} repair={scene.Customizer.RepairBtnCanvasGroup.alpha} " +
             $"camMode={RCC_Customization.CameraMode} mirror={GameManager.RenderMirrorTex_Visible} options={RCC_Customization.OptionsMenuOpen} " +

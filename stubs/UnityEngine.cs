@@ -108,6 +108,8 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, 0);
 
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
+
+        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
     }
 
     public class CanvasGroup : Behaviour
@@ -344,6 +346,8 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour mb, string name, float time, float repeat) =>
             _invokes.Add(new Inv { Target = mb, Method = Method(mb, name), Due = Time + time, Repeat = repeat });
+
+        internal static bool IsInvoking(MonoBehaviour mb, string name) => _invokes.Any(i => i.Target == mb && i.Method.Name == name);
 
         internal static void CancelInvokes(Component c) => _invokes.RemoveAll(i => i.Target == c);
     }
