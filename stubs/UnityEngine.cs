@@ -256,7 +256,7 @@ namespace UnityEngine
     public static class Engine
     {
         public const double Step = 0.02;
-        public static double Time { get; private set; }
+        static double _time;
 
         class Inv { public MonoBehaviour Target; public MethodInfo Method; public double Due, Repeat; }
 
@@ -273,7 +273,7 @@ namespace UnityEngine
             _later.Clear();
             _keys.Clear();
             _sceneToLoad = null;
-            Time = 0;
+            _time = 0;
             PlayerPrefs.DeleteAll();
         }
 
@@ -305,11 +305,11 @@ namespace UnityEngine
                 Call(mb, "Start");
             }
 
-            Time += Step;
+            _time += Step;
             List<Action> later = _later;
             _later = new List<Action>();
             later.ForEach(a => a());
-            foreach (Inv inv in _invokes.Where(i => i.Due <= Time + 1e-6).OrderBy(i => i.Due).ToList())
+            foreach (Inv inv in _invokes.Where(i => i.Due <= _time + 1e-6).OrderBy(i => i.Due).ToList())
             {
                 if (!inv.Target) continue;
                 if (inv.Repeat > 0) inv.Due += inv.Repeat;
@@ -345,7 +345,7 @@ namespace UnityEngine
             mb.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
 
         internal static void AddInvoke(MonoBehaviour mb, string name, float time, float repeat) =>
-            _invokes.Add(new Inv { Target = mb, Method = Method(mb, name), Due = Time + time, Repeat = repeat });
+            _invokes.Add(new Inv { Target = mb, Method = Method(mb, name), Due = _time + time, Repeat = repeat });
 
         internal static bool IsInvoking(MonoBehaviour mb, string name) => _invokes.Any(i => i.Target == mb && i.Method.Name == name);
 

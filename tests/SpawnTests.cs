@@ -258,28 +258,19 @@ public class SpawnTests : IDisposable
 
     // Job 9
     [Fact]
-    public void LostConnectionAfterJoinRoomFlagsLobby()
+    public void LostConnectionLoadsLobbyAndFlagsOnlyAJoinedRoom()
     {
-        Spawned(GameProperties.Scene1_Name, "multi");
+        foreach (bool created in new[] { false, true })
+        {
+            DrivingScene.Build(GameProperties.Scene1_Name, "multi", created);
+            Engine.Run(1);
 
-        GameServer.Drop();
-        Engine.Run(0.02);
+            GameServer.Drop();
+            Engine.Run(0.02);
 
-        Assert.True(NetworkMenu.JoinRoomException);
-        Assert.Equal(GameProperties.Lobby_Scene_Name, ActiveScene);
-    }
-
-    [Fact]
-    public void LostConnectionAfterCreateRoomLeavesFlagUnset()
-    {
-        DrivingScene.Build(GameProperties.Scene1_Name, "multi", createRoom: true);
-        Engine.Run(1);
-
-        GameServer.Drop();
-        Engine.Run(0.02);
-
-        Assert.False(NetworkMenu.JoinRoomException);
-        Assert.Equal(GameProperties.Lobby_Scene_Name, ActiveScene);
+            Assert.Equal(!created, NetworkMenu.JoinRoomException);
+            Assert.Equal(GameProperties.Lobby_Scene_Name, ActiveScene);
+        }
     }
 
     // Job 10
