@@ -280,7 +280,7 @@ namespace UnityEngine
         public static void ReleaseKey(KeyCode key) => _keys.Add(key);
 
         // Runs the action in the next frame, as async operations complete.
-        public static void Later(Action a) => _later.Add(a);
+        internal static void Later(Action a) => _later.Add(a);
 
         internal static void LoadScene(string name) => _sceneToLoad = name;
 
