@@ -203,6 +203,8 @@ public class MCM_SpawnPlayerCar : MonoBehaviourPunCallbacks
                 // throws.
                 Addressables.InstantiateAsync(GameProperties.PlayerCars[_selectedCarIndex], null, false, true).Completed += (op) =>
                 {
+                    // The instance holds its own reference, so the load handle is released.
+                    Addressables.Release(op1);
                     _singlePlayerCar = op.Result;
 
                     _singlePlayerCar.transform.SetPositionAndRotation(_singleCarTransformPosition, _singleCarTransformRotation);
@@ -344,6 +346,8 @@ public class MCM_SpawnPlayerCar : MonoBehaviourPunCallbacks
             {
                 Addressables.InstantiateAsync(GameProperties.PlayerCars[_selectedCarIndex], null, false, true).Completed += (op) =>
                 {
+                    // The instance holds its own reference, so the load handle is released.
+                    Addressables.Release(op1);
                     _singlePlayerCar = op.Result;
 
                     _singlePlayerCar.transform.SetPositionAndRotation(_singleCarTransformPosition, _singleCarTransformRotation);

@@ -29,6 +29,9 @@ namespace UnityEngine.AddressableAssets
                 return car;
             });
 
+        // Releasing a load handle unloads the asset it loaded.
+        public static void Release<T>(AsyncOperationHandle<T> handle) => Object.Destroy(handle.Result as Object);
+
         // Only an instance made with a tracked handle can be released.
         public static bool ReleaseInstance(GameObject instance)
         {
