@@ -196,7 +196,7 @@ public class MCM_SpawnPlayerCar : MonoBehaviourPunCallbacks
             }
 
             //Load our previously picked custom car via index pref
-            Addressables.LoadAssetAsync<GameObject>(GameProperties.PlayerCars[_selectedCarIndex]).Completed += (op1) =>
+            Addressables.LoadAssetAsync<GameObject>(GameProperties.PlayerCars[_selectedCarIndex]).Completed += (loadOp) =>
             {
                 // The final true tracks the handle, so DestroyPlayerCar can free this instance
                 // with ReleaseInstance. The index must lie within PlayerCars, or the lookup
@@ -204,7 +204,7 @@ public class MCM_SpawnPlayerCar : MonoBehaviourPunCallbacks
                 Addressables.InstantiateAsync(GameProperties.PlayerCars[_selectedCarIndex], null, false, true).Completed += (op) =>
                 {
                     // The instance holds its own reference, so the load handle is released.
-                    Addressables.Release(op1);
+                    Addressables.Release(loadOp);
                     _singlePlayerCar = op.Result;
 
                     _singlePlayerCar.transform.SetPositionAndRotation(_singleCarTransformPosition, _singleCarTransformRotation);
@@ -342,12 +342,12 @@ public class MCM_SpawnPlayerCar : MonoBehaviourPunCallbacks
             _singleCarTransformRotation = _lastKnownRot;
                   
             //Load our previously picked custom car via index pref
-            Addressables.LoadAssetAsync<GameObject>(GameProperties.PlayerCars[_selectedCarIndex]).Completed += (op1) =>
+            Addressables.LoadAssetAsync<GameObject>(GameProperties.PlayerCars[_selectedCarIndex]).Completed += (loadOp) =>
             {
                 Addressables.InstantiateAsync(GameProperties.PlayerCars[_selectedCarIndex], null, false, true).Completed += (op) =>
                 {
                     // The instance holds its own reference, so the load handle is released.
-                    Addressables.Release(op1);
+                    Addressables.Release(loadOp);
                     _singlePlayerCar = op.Result;
 
                     _singlePlayerCar.transform.SetPositionAndRotation(_singleCarTransformPosition, _singleCarTransformRotation);
