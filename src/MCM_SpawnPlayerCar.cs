@@ -676,14 +676,14 @@ public class MCM_SpawnPlayerCar : MonoBehaviourPunCallbacks
             //Destroying last Client's car
             if (sameActorNrsList.Count() > 0)
             {
-                foreach (int ids in sameActorNrsList)
+                foreach (int actorNr in sameActorNrsList)
                 {
                     foreach (PhotonView pV in photonViewsCarSceneList)
                     {
                         //Each client in the room can destory this last car only...
                         //...but there are 2 cars with same OwnerActorNr(some bug causes this duplication)
                         //So, every copy but our PlayerCar will be destroyed!!
-                        if (pV.OwnerActorNr == ids && pV.IsMine && pV.gameObject != PlayerCar)
+                        if (pV.OwnerActorNr == actorNr && pV.IsMine && pV.gameObject != PlayerCar)
                         {
                             // Every client runs this check, but only the owner's client passes
                             // IsMine, so each owner removes its own duplicates and keeps its PlayerCar.
