@@ -48,7 +48,6 @@ public class SpawnTests : IDisposable
         Assert.Equal(expected.z, actual.z, 3);
     }
 
-    // Job 1
     [Fact]
     public void SinglePlayerSpawnLoadsSavedCarInStartBox()
     {
@@ -81,7 +80,6 @@ public class SpawnTests : IDisposable
         Assert.False(Car.transform.Find("Rear View Camera").GetComponent<AmplifyColorEffect>().enabled);
     }
 
-    // Job 2
     [Fact]
     public void MultiplayerSpawnIsANetworkCarOwnedByThisClient()
     {
@@ -94,7 +92,6 @@ public class SpawnTests : IDisposable
         Assert.Same(Car, _scene.Camera.PlayerCar);
     }
 
-    // Job 3
     [Fact]
     public void MultiplayerWithoutConnectionLoadsLobby()
     {
@@ -105,7 +102,6 @@ public class SpawnTests : IDisposable
         Assert.False(Car);
     }
 
-    // Job 4
     [Fact]
     public void ResetKeepsATiltedUprightCarInPlace()
     {
@@ -164,7 +160,6 @@ public class SpawnTests : IDisposable
         Assert.Equal(new[] { "customize", "car", "car" }, _events);
     }
 
-    // Job 5
     [Fact]
     public void ResetToStartBringsTheCarBackInTheStartBox()
     {
@@ -179,7 +174,6 @@ public class SpawnTests : IDisposable
         Near(new Vector3(-1, 0, 0), Car.transform.forward);
     }
 
-    // Job 6
     [Fact]
     public void PlayersListFollowsPlayersEnteringAndLeaving()
     {
@@ -206,7 +200,6 @@ public class SpawnTests : IDisposable
         Assert.Empty(GUILayout.Drawn);
     }
 
-    // Job 7
     [Fact]
     public void ReturnToLobbyCleansUpLeavesTheRoomAndLoadsLobby()
     {
@@ -241,7 +234,6 @@ public class SpawnTests : IDisposable
         Assert.False(_scene.Spawner.IsInvoking("LeaveScene"));
     }
 
-    // Job 8
     [Fact]
     public void CarShowroomCleansUpThenLoadsShowroom()
     {
@@ -256,7 +248,6 @@ public class SpawnTests : IDisposable
         Assert.Equal(GameProperties.CarShowroom_Scene_Name, ActiveScene);
     }
 
-    // Job 9
     [Fact]
     public void LostConnectionLoadsLobbyAndFlagsOnlyAJoinedRoom()
     {
@@ -273,7 +264,6 @@ public class SpawnTests : IDisposable
         }
     }
 
-    // Job 10
     [Fact]
     public void BehaviorTypeIsShownSavedSetAndRespawnsTheCar()
     {
@@ -308,7 +298,6 @@ public class SpawnTests : IDisposable
         Assert.Same(car, Car);
     }
 
-    // Job 11
     [Fact]
     public void DuplicateOfOwnCarIsDestroyedAndPlayerCarKept()
     {
@@ -326,7 +315,6 @@ public class SpawnTests : IDisposable
         Assert.Single(SceneManager.GetActiveScene().GetRootGameObjects(), go => go.GetComponent<PhotonView>()?.OwnerActorNr == me);
     }
 
-    // Job 12
     [Fact]
     public void DestroyPlayerCarReleasesItAndLetsGo()
     {
